@@ -253,8 +253,7 @@ internal class CaptainClarkAI : EnemyAI
         base.DoAIInterval();
         if (isEnemyDead || StartOfRound.Instance.allPlayersDead) return;
 
-        var state = currentBehaviourStateIndex;
-        switch (state)
+        switch (currentBehaviourStateIndex)
         {
             case (int)State.Roaming:
                 agent.speed = RoamSpeed;
