@@ -134,11 +134,11 @@ internal class CaptainClarkAI : EnemyAI
         previousPosition = transform.position;
 
         var collisionDetect = GetComponentInChildren<EnemyAICollisionDetect>();
-        if (collisionDetect != null && collisionDetect.TryGetComponent(out BoxCollider colliderObj))
+        if (collisionDetect != null && collisionDetect.TryGetComponent(out BoxCollider boxCollider))
         {
-            hitCollider = colliderObj;
-            standingColliderSize = colliderObj.size;
-            standingColliderCenter = colliderObj.center;
+            hitCollider = boxCollider;
+            standingColliderSize = boxCollider.size;
+            standingColliderCenter = boxCollider.center;
         }
 
         currentBehaviourStateIndex = (int)State.Roaming;
